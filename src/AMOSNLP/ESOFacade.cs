@@ -1,0 +1,377 @@
+using System;
+using System.Collections;
+using System.Runtime.InteropServices;
+using AMOS;
+
+namespace AMOSNLP
+{
+	internal partial class ESOFacade : IDisposable
+	{
+		public ArrayList m_list;
+
+		public IAMOSNonLinearProgramESO m_pManESO;
+
+		public unsafe sbyte** var_names_CA;
+
+		public unsafe sbyte** constr_names_CA;
+
+		public int m_nEqConstr;
+
+		public int m_nIneqConstr;
+
+		public int m_nVars;
+
+		public int m_nObjNz;
+
+		public int m_nConstrNz;
+
+		public double[] m_ogradient;
+
+		public double[] m_ohess_diag;
+
+		public double[] m_constr;
+
+		public double[] m_cjac_values;
+
+		public double[] m_var_values;
+
+		public int[] m_irn;
+
+		public int[] m_jcn;
+
+		public int[] m_jacEntry;
+
+		public int[] zm_irn;
+
+		public int[] zm_jcn;
+
+		public GCHandle m_gchIrn;
+
+		public GCHandle m_gchJcn;
+
+		public GCHandle m_gchJacEntry;
+
+		/// <summary>
+		/// The sizes are read once, and every buffer below is sized from them. Variable and
+		/// constraint names are copied into native ANSI strings that this object owns and frees in
+		/// ReleaseResources.
+		/// </summary>
+		public unsafe ESOFacade(IAMOSNonLinearProgramESO pManESO)
+		{
+			string text = null;
+			string text2 = null;
+			m_pManESO = pManESO;
+			m_nVars = m_pManESO.GetNumVars();
+			m_nEqConstr = m_pManESO.GetNumEqConstr();
+			m_nIneqConstr = m_pManESO.GetNumIneqConstr();
+			m_pManESO.GetNonzeros(ref m_nObjNz, ref m_nConstrNz);
+			int nVars = m_nVars;
+			m_ogradient = new double[nVars];
+			m_ohess_diag = new double[nVars];
+			m_constr = new double[m_nIneqConstr + m_nEqConstr];
+			m_cjac_values = new double[m_nConstrNz];
+			m_var_values = new double[nVars];
+			m_irn = new int[m_nConstrNz];
+			m_jcn = new int[m_nConstrNz];
+			m_jacEntry = new int[m_nConstrNz];
+			m_list = new ArrayList();
+			// The table holds one pointer slot per name. For example, 10 variables on a 64-bit
+			// process take 80 bytes.
+			var_names_CA = (sbyte**)Marshal.AllocHGlobal(m_nVars * IntPtr.Size);
+			constr_names_CA = (sbyte**)Marshal.AllocHGlobal((m_nIneqConstr + m_nEqConstr) * IntPtr.Size);
+			int i = 0;
+			if (0 < m_nVars)
+			{
+				do
+				{
+					text = "";
+					m_pManESO.GetVariableName(i, out text);
+					// This is a temporary native copy. The stored string is a separate HGlobal
+					// allocation made by DuplicateString, so this one is freed right away.
+					sbyte* intPtr = (sbyte*)(void*)Marshal.StringToHGlobalAnsi(text);
+					var_names_CA[i] = DuplicateString(intPtr);
+					Marshal.FreeHGlobal((IntPtr)(void*)intPtr);
+					i++;
+				}
+				while (i < m_nVars);
+			}
+			int j = 0;
+			if (0 < m_nIneqConstr + m_nEqConstr)
+			{
+				do
+				{
+					text2 = "";
+					m_pManESO.GetConstrName(j, out text2);
+					sbyte* ptr = (sbyte*)(void*)Marshal.StringToHGlobalAnsi(text2);
+					constr_names_CA[j] = DuplicateString(ptr);
+					Marshal.FreeHGlobal((IntPtr)(void*)ptr);
+					j++;
+				}
+				while (j < m_nIneqConstr + m_nEqConstr);
+			}
+		}
+
+		public unsafe void GetProblemDimensions(int* neqns, int* neqconstr, int* nineqconstr, int* nobjnz, int* nconstrnz)
+		{
+			*neqns = m_nVars;
+			*neqconstr = m_nEqConstr;
+			*nineqconstr = m_nIneqConstr;
+			*nobjnz = m_nObjNz;
+			*nconstrnz = m_nConstrNz;
+		}
+
+		public unsafe ATretcode GetBounds(AOSNumericNLPESO.List* aoslist, double* lowerb_CA, double* upperb_CA)
+		{
+			double[] array = null;
+			double[] array2 = null;
+			PopulateList(aoslist);
+			int nVars = m_nVars;
+			array = new double[nVars];
+			array2 = new double[nVars];
+			m_pManESO.GetBounds(m_list, ref array, ref array2);
+			// An empty list falls back to all m_nVars entries.
+			int count = m_list.Count;
+			if (count == 0)
+			{
+				count = m_nVars;
+			}
+			int i = 0;
+			if (0 < count)
+			{
+				double* ptr = upperb_CA;
+				// num is the byte distance from the upper buffer to the lower one. One walking
+				// pointer fills both, so lowerb_CA[i] gets the lower bound and upperb_CA[i] gets
+				// the upper bound.
+				int num = (int)((long)(sbyte*)lowerb_CA - (long)(sbyte*)upperb_CA);
+				do
+				{
+					*(double*)((sbyte*)ptr + num) = array[i];
+					*ptr = array2[i];
+					i++;
+					ptr++;
+				}
+				while (i < count);
+			}
+			return ATretcode.AT_OK;
+		}
+
+		public unsafe void GetVariables(AOSNumericNLPESO.List* aoslist, double* var_values_given)
+		{
+			PopulateList(aoslist);
+			m_pManESO.GetVariables(m_list, ref m_var_values);
+			int count = m_list.Count;
+			if (count == 0)
+			{
+				count = m_nVars;
+			}
+			int i = 0;
+			if (0 < count)
+			{
+				do
+				{
+					var_values_given[i] = m_var_values[i];
+					i++;
+				}
+				while (i < count);
+			}
+		}
+
+		public unsafe void SetVariables(AOSNumericNLPESO.List* aoslist, double* var_values_given)
+		{
+			PopulateList(aoslist);
+			int count = m_list.Count;
+			if (count == 0)
+			{
+				count = m_nVars;
+			}
+			int i = 0;
+			if (0 < count)
+			{
+				do
+				{
+					m_var_values[i] = var_values_given[i];
+					i++;
+				}
+				while (i < count);
+			}
+			m_pManESO.SetVariables(m_list, ref m_var_values);
+		}
+
+		/// <summary>
+		/// Every entry the managed model returns is copied. c_group_list_CA must have room for
+		/// array.Length ints.
+		/// </summary>
+		public unsafe ATretcode GetConstrGroups(int* n_c_groups, int* c_group_list_CA)
+		{
+			int[] array = null;
+			m_pManESO.GetConstrGroups(out var num, out array);
+			*n_c_groups = num;
+			int i = 0;
+			if (0 < array.Length)
+			{
+				do
+				{
+					c_group_list_CA[i] = array[i];
+					i++;
+				}
+				while (i < array.Length);
+			}
+			return ATretcode.AT_OK;
+		}
+
+		/// <summary>
+		/// Each call returns a fresh HGlobal copy for the caller, so the cached name table stays
+		/// intact.
+		/// </summary>
+		public virtual unsafe ATretcode GetVariableName(int var_offset, sbyte** var_name_CA)
+		{
+			*var_name_CA = DuplicateString(var_names_CA[var_offset]);
+			return ATretcode.AT_OK;
+		}
+
+		public virtual unsafe ATretcode GetConstrName(int c_offset, sbyte** c_name_CA)
+		{
+			*c_name_CA = DuplicateString(constr_names_CA[c_offset]);
+			return ATretcode.AT_OK;
+		}
+
+		public unsafe AOSNLP.retcode Evaluate(AOSNumericNLPESO.Eval_data* edata, int task)
+		{
+			return AOSNLP.retcode.AOSNLP_NOT_IMPLEMENTED;
+		}
+
+		/// <summary>
+		/// The arrays stay pinned until ReleaseResources, so the native pointers handed out remain
+		/// valid for this object's lifetime.
+		/// </summary>
+		public unsafe ATretcode GetConstrJacStruct(int** irows, int** icols, AOSNumericAlgebraicESO.EJacobianEntryType** icomp)
+		{
+			m_pManESO.GetConstrJacStruct(ref m_irn, ref m_jcn, ref m_jacEntry);
+			m_gchIrn = GCHandle.Alloc((object)m_irn, GCHandleType.Pinned);
+			m_gchJcn = GCHandle.Alloc((object)m_jcn, GCHandleType.Pinned);
+			m_gchJacEntry = GCHandle.Alloc((object)m_jacEntry, GCHandleType.Pinned);
+			IntPtr intPtr = m_gchIrn.AddrOfPinnedObject();
+			*irows = (int*)(void*)intPtr;
+			IntPtr intPtr2 = m_gchJcn.AddrOfPinnedObject();
+			*icols = (int*)(void*)intPtr2;
+			IntPtr intPtr3 = m_gchJacEntry.AddrOfPinnedObject();
+			*icomp = (AOSNumericAlgebraicESO.EJacobianEntryType*)(void*)intPtr3;
+			return ATretcode.AT_OK;
+		}
+
+		/// <summary>
+		/// grad_struct_CA receives exactly m_nObjNz entries.
+		/// </summary>
+		public unsafe ATretcode GetObjGradStruct(int* grad_struct_CA)
+		{
+			int[] array = new int[m_nObjNz];
+			m_pManESO.GetObjGradStruct(array);
+			int i = 0;
+			if (0 < m_nObjNz)
+			{
+				do
+				{
+					grad_struct_CA[i] = array[i];
+					i++;
+				}
+				while (i < m_nObjNz);
+			}
+			return ATretcode.AT_OK;
+		}
+
+		/// <summary>
+		/// The bound multipliers hold two values per variable, so 4 variables give 8 entries. A
+		/// nonzero managed result maps to AOSNLP_ERROR.
+		/// </summary>
+		public unsafe AOSNLP.retcode SetLagrangeMultipliers(double* varbound_multipliers, double* constr_multipliers)
+		{
+			int num = m_nVars * 2;
+			double[] array = new double[num];
+			double[] array2 = new double[m_nIneqConstr + m_nEqConstr];
+			int i = 0;
+			if (0 < num)
+			{
+				do
+				{
+					array[i] = varbound_multipliers[i];
+					i++;
+				}
+				while (i < m_nVars << 1);
+			}
+			int j = 0;
+			if (0 < m_nIneqConstr + m_nEqConstr)
+			{
+				do
+				{
+					array2[j] = constr_multipliers[j];
+					j++;
+				}
+				while (j < m_nIneqConstr + m_nEqConstr);
+			}
+			return (m_pManESO.SetLagrangeMultipliers(array, array2) != 0) ? AOSNLP.retcode.AOSNLP_ERROR : AOSNLP.retcode.AOSNLP_OK;
+		}
+
+		private static unsafe sbyte* DuplicateString(sbyte* source)
+		{
+			// The string goes through a managed string and back, so the copy stops at the first
+			// null byte. Release it with FreeString.
+			return (sbyte*)(void*)Marshal.StringToHGlobalAnsi(Marshal.PtrToStringAnsi((IntPtr)(void*)source));
+		}
+
+		private static unsafe void FreeString(sbyte* text)
+		{
+			Marshal.FreeHGlobal((IntPtr)(void*)text);
+		}
+
+		private unsafe void ReleaseResources()
+		{
+			int i = 0;
+			if (0 < m_nVars)
+			{
+				do
+				{
+					FreeString(var_names_CA[i]);
+					i++;
+				}
+				while (i < m_nVars);
+			}
+			int j = 0;
+			if (0 < m_nIneqConstr + m_nEqConstr)
+			{
+				do
+				{
+					FreeString(constr_names_CA[j]);
+					j++;
+				}
+				while (j < m_nIneqConstr + m_nEqConstr);
+			}
+			// The pins exist only if GetConstrJacStruct ran, which is why each free is guarded.
+			if (m_gchIrn.IsAllocated)
+			{
+				m_gchIrn.Free();
+			}
+			if (m_gchJcn.IsAllocated)
+			{
+				m_gchJcn.Free();
+			}
+			if (m_gchJacEntry.IsAllocated)
+			{
+				m_gchJacEntry.Free();
+			}
+		}
+
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+		{
+			if (disposing)
+			{
+				ReleaseResources();
+			}
+		}
+
+		public void Dispose()
+		{
+			Dispose(true);
+			GC.SuppressFinalize((object)this);
+		}
+	}
+}
