@@ -2,7 +2,7 @@ using AMOS;
 using AMOSCommon;
 using AMOSNLP;
 using AOSNumericAlgebraicESO;
-using AOSNumericNLPESO;
+using static AOSNumericNLPESO;
 using b;
 using System;
 using System.Collections.Generic;
@@ -48,6 +48,22 @@ internal partial class Module1
 	internal static uint __exit_list_size_app_domain;
 	[FixedAddressValueType]
 	internal unsafe static delegate*<void>* __onexitbegin_app_domain;
+	// The start's state for the process: ey, the per-process stage done; ez, the domains started;
+	// ew, the default domain entered; ff and fc, the native start done and done from here.
+	internal static bool ey;
+	internal static int ez;
+	internal static bool ew;
+	internal static bool ff;
+	internal static bool fc;
+	internal static __scrt_native_startup_state __scrt_current_native_startup_state;
+	internal static uint __scrt_native_dllmain_reason;
+	// The process's exit list: its begin (fp) and end (ft), both encoded, and its size in slots (fq).
+	internal unsafe static delegate*<void>* fp;
+	internal unsafe static delegate*<void>* ft;
+	internal static uint fq;
+	// The tables of calls of the native ESO and messages handler, built once for the process.
+	internal unsafe static void** esoTable;
+	internal unsafe static void** messagesTable;
 	[DllImport("KERNEL32.dll", EntryPoint = "DecodePointer")]
 	[ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
 	[SecurityCritical]
@@ -58,57 +74,24 @@ internal partial class Module1
 	[SecurityCritical]
 	[SuppressUnmanagedCodeSecurity]
 	public static extern unsafe void* EncodePointer(void* _Ptr);
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal static extern unsafe void delete(void* p0);
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	internal static unsafe void delete(void* p0) => Marshal.FreeHGlobal((IntPtr)p0);
 	[SuppressUnmanagedCodeSecurity]
-	internal static extern unsafe void* @new(uint p0);
+	internal static unsafe void* @new(uint p0) => (void*)Marshal.AllocHGlobal((IntPtr)p0);
 	[DllImport("KERNEL32.dll", CallingConvention = CallingConvention.StdCall, EntryPoint = "FreeLibrary", SetLastError = true)]
-	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe int FreeLibrary(HINSTANCE__* p0);
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	internal static extern unsafe void* AllocateArray(uint p0);
+	internal static unsafe void* AllocateArray(uint p0) => Module1.@new(p0);
 	[DllImport("KERNEL32.dll", CallingConvention = CallingConvention.StdCall, EntryPoint = "LoadLibraryA", SetLastError = true)]
-	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern unsafe HINSTANCE__* LoadLibraryA(sbyte* p0);
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal static extern unsafe sbyte* CombineStrings(sbyte* p0, sbyte* p1);
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal static extern unsafe void ReleaseString(sbyte* p0);
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal static extern unsafe sbyte* DuplicateString(sbyte* p0);
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-	[SuppressUnmanagedCodeSecurity]
-	internal static extern unsafe void* _getFiberPtrId();
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
-	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "_cexit", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern void _cexit();
 	[DllImport("KERNEL32.dll", CallingConvention = CallingConvention.StdCall, EntryPoint = "Sleep", SetLastError = true)]
-	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern void Sleep(uint p0);
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal static extern void abort();
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
-	[SuppressUnmanagedCodeSecurity]
-	internal static extern void __security_init_cookie();
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	internal static extern unsafe int __FrameUnwindFilter(_EXCEPTION_POINTERS* p0);
     
     /// <summary>
     /// Teardown always runs; the memory is freed only when bit 0 of flags is set, and the pointer
@@ -295,6 +278,57 @@ internal partial class Module1
         ESOFacade facade = AMOSCommon.Utils.HandleToObject(*(long*)((byte*)t + 16)) as ESOFacade;
         return facade;
     }
+
+	/// <summary>
+	/// The native ESO: its table at 0, the handle of its facade at 16, the sizes that
+	/// GetProblemDimensions writes at 24 to 40 and its reference count at 44.
+	/// </summary>
+	internal unsafe static AMOSNLP.AOSNLPESO* CreateESO(ESOFacade facade)
+	{
+		AMOSNLP.AOSNLPESO* t = (AMOSNLP.AOSNLPESO*)Module1.@new((uint)sizeof(AMOSNLP.AOSNLPESO));
+		if (Module1.esoTable == null)
+		{
+			void** table = (void**)Module1.@new((uint)(22 * sizeof(void*)));
+			table[0] = (delegate*<AMOSNLP.AOSNLPESO*, uint>)&Module1.AddRef;
+			table[1] = (delegate*<AMOSNLP.AOSNLPESO*, int>)&Module1.GetNumVar;
+			table[2] = (delegate*<AMOSNLP.AOSNLPESO*, int>)&Module1.GetNumConstr;
+			table[3] = (delegate*<AMOSNLP.AOSNLPESO*, int>)&Module1.GetNumNLPConstr;
+			table[4] = (delegate*<AMOSNLP.AOSNLPESO*, int*, int*, AOSNLP.retcode>)&Module1.GetNonzeros;
+			table[5] = (delegate*<AMOSNLP.AOSNLPESO*, AOSNumericNLPESO.List*, double*, double*, ATretcode>)&Module1.GetBounds;
+			table[6] = (delegate*<AMOSNLP.AOSNLPESO*, AOSNumericNLPESO.List*, double*, ATretcode>)&Module1.GetVariables;
+			table[7] = (delegate*<AMOSNLP.AOSNLPESO*, AOSNumericNLPESO.List*, double*, ATretcode>)&Module1.SetVariables;
+			table[8] = (delegate*<AMOSNLP.AOSNLPESO*, int, sbyte**, ATretcode>)&Module1.GetVariableName;
+			table[9] = (delegate*<AMOSNLP.AOSNLPESO*, int, sbyte**, ATretcode>)&Module1.GetConstrName;
+			table[10] = (delegate*<AMOSNLP.AOSNLPESO*, int*, int*, ATretcode>)&Module1.GetConstrGroups;
+			table[11] = (delegate*<AMOSNLP.AOSNLPESO*, int*, AOSNumericNLPESO.Attribute*, AOSNLP.retcode>)&Module1.GetVariableAttrList;
+			table[12] = (delegate*<AMOSNLP.AOSNLPESO*, int, sbyte*, ATattr_value*, AOSNLP.retcode>)&Module1.GetVariableAttr;
+			table[13] = (delegate*<AMOSNLP.AOSNLPESO*, int*, AOSNumericNLPESO.Attribute*, AOSNLP.retcode>)&Module1.GetConstrAttrList;
+			table[14] = (delegate*<AMOSNLP.AOSNLPESO*, int, sbyte*, ATattr_value*, AOSNLP.retcode>)&Module1.GetConstrAttr;
+			table[15] = (delegate*<AMOSNLP.AOSNLPESO*, int*, AOSNumericNLPESO.Attribute*, AOSNLP.retcode>)&Module1.GetObjAttrList;
+			table[16] = (delegate*<AMOSNLP.AOSNLPESO*, sbyte*, ATattr_value*, AOSNLP.retcode>)&Module1.GetObjAttr;
+			table[17] = (delegate*<AMOSNLP.AOSNLPESO*, int**, int**, EJacobianEntryType**, ATretcode>)&Module1.GetConstrJacStruct;
+			table[18] = (delegate*<AMOSNLP.AOSNLPESO*, int*, ATretcode>)&Module1.GetObjGradStruct;
+			table[19] = (delegate*<AMOSNLP.AOSNLPESO*, Eval_data*, int, AOSNLP.retcode>)&Module1.Evaluate;
+			table[20] = (delegate*<AMOSNLP.AOSNLPESO*, double*, double*, AOSNLP.retcode>)&Module1.SetLagrangeMultipliers;
+			table[21] = (delegate*<AMOSNLP.AOSNLPESO*, OptimizationSign>)&Module1.GetOptimizationSign;
+			Module1.esoTable = table;
+		}
+		*(void***)t = Module1.esoTable;
+		*(long*)((byte*)t + 16) = (long)GCHandle.ToIntPtr(GCHandle.Alloc((object)facade));
+		facade.GetProblemDimensions((int*)((byte*)t + 24), (int*)((byte*)t + 28), (int*)((byte*)t + 32), (int*)((byte*)t + 36), (int*)((byte*)t + 40));
+		*(int*)((byte*)t + 44) = 1;
+		return t;
+	}
+
+	/// <summary>
+	/// The facade is disposed and its handle freed with the native ESO.
+	/// </summary>
+	internal unsafe static void DeleteESO(AMOSNLP.AOSNLPESO* t)
+	{
+		Module1.GetFacade(t).Dispose();
+		GCHandle.FromIntPtr(new IntPtr(*(long*)((byte*)t + 16))).Free();
+		Module1.delete((void*)t);
+	}
     
     internal unsafe static ATretcode WriteMessage(AMOSNLP.MessagesHandler* t, sbyte* messasge)
     {
@@ -310,6 +344,33 @@ internal partial class Module1
     {
         AMOSCommon.Utils.HandleToMessagesHandler(*(long*)((byte*)t + 8)).FlushOutputDevice();
     }
+
+	/// <summary>
+	/// The native messages handler: its table at 0, the handle of the host's handler at 8.
+	/// </summary>
+	internal unsafe static AMOSNLP.MessagesHandler* CreateMessagesHandler(IAMOSMessagesHandler handler)
+	{
+		AMOSNLP.MessagesHandler* t = (AMOSNLP.MessagesHandler*)Module1.@new((uint)sizeof(AMOSNLP.MessagesHandler));
+		if (Module1.messagesTable == null)
+		{
+			void** table = (void**)Module1.@new((uint)(3 * sizeof(void*)));
+			table[0] = (delegate*<AMOSNLP.MessagesHandler*, uint, void*>)&Module1.DeleteMessagesHandler;
+			table[1] = (delegate*<AMOSNLP.MessagesHandler*, sbyte*, ATretcode>)&Module1.WriteMessage;
+			table[2] = (delegate*<AMOSNLP.MessagesHandler*, void>)&Module1.FlushMessages;
+			Module1.messagesTable = table;
+		}
+		*(void***)t = Module1.messagesTable;
+		*(long*)((byte*)t + 8) = (long)GCHandle.ToIntPtr(GCHandle.Alloc((object)handler));
+		return t;
+	}
+
+	/// <summary>
+	/// The messages handler's destructor frees the handle of the host's handler.
+	/// </summary>
+	internal unsafe static void hp(AMOSNLP.MessagesHandler* t)
+	{
+		GCHandle.FromIntPtr(new IntPtr(*(long*)((byte*)t + 8))).Free();
+	}
     
     internal static void ThrowNestedModuleLoadException(Exception innerException, Exception nestedException)
     {
@@ -422,6 +483,100 @@ internal partial class Module1
         Module1.SetErrorMessage((bc*)t, "The C++ module failed to load during registration for the unload events.\n");
         Module1.RegisterUnloadHandler(new EventHandler(Module1.OnDomainUnload));
     }
+
+	/// <summary>
+	/// The module's start, as a C++ module starts: the stages run on a LanguageSupport that holds
+	/// the message of the stage under way.
+	/// </summary>
+	[ModuleInitializer]
+	internal unsafe static void StartModule()
+	{
+		LanguageSupport languageSupport;
+		Module1.CreateLanguageSupport(&languageSupport);
+		try
+		{
+			Module1.InitializeLanguageSupport(&languageSupport);
+		}
+		finally
+		{
+			Module1.DestroyLanguageSupport(&languageSupport);
+		}
+	}
+
+	/// <summary>
+	/// The start in this domain: the per-domain stage, the default domain's stage where it is
+	/// needed, then the registration for unload.
+	/// </summary>
+	[SecurityCritical]
+	internal unsafe static void ir(LanguageSupport* t)
+	{
+		Module1.InitializePerAppDomain(t);
+		Module1.initializationFlag = AppDomain.CurrentDomain.IsDefaultAppDomain();
+		if (Module1.initializationFlag && Module1.IsInitializationRequired())
+			Module1.InitializeDefaultDomain(t);
+		Module1.initialized = 1;
+		Module1.RegisterUnloadEvents(t);
+	}
+
+	/// <summary>
+	/// The per-domain stage runs the per-domain fields' initializers, then opens the domain's exit
+	/// list.
+	/// </summary>
+	[SecurityCritical]
+	internal unsafe static void InitializePerAppDomain(LanguageSupport* t)
+	{
+		Module1.SetErrorMessage((bc*)t, "The C++ module failed to load during appdomain initialization.\n");
+		Module1.ResetInitialized();
+		Module1.ResetUnloadStarted();
+		Module1.ResetInitializationFlag();
+		Module1.ResetStartupProgress1();
+		Module1.ResetStartupProgress2();
+		Module1.ResetStartupProgress3();
+		Module1.ResetStartupProgress4();
+		Module1._initatexit_app_domain();
+	}
+
+	/// <summary>
+	/// The default domain's stage opens the process's exit list once for the process.
+	/// </summary>
+	[SecurityCritical]
+	internal static void ib()
+	{
+		if (Module1.hx() && !Module1.ey)
+		{
+			Module1._initatexit_m();
+			Module1.ey = true;
+		}
+		Module1.ew = true;
+	}
+
+	/// <summary>
+	/// The teardown of the last domain runs the process's exit list if the default domain was
+	/// entered.
+	/// </summary>
+	[SecurityCritical]
+	internal unsafe static void iv()
+	{
+		if (Module1.GetStartupFlag())
+			Module1.UninitializeDefaultDomain(null);
+	}
+
+	/// <summary>
+	/// The module has per-process work: the process's exit list.
+	/// </summary>
+	internal static bool hx()
+	{
+		return true;
+	}
+
+	/// <summary>
+	/// A managed module has no native initializers, so the native branches of the start and the
+	/// teardown (ff, fc, _cexit, the native startup state) stay unreached.
+	/// </summary>
+	internal static bool hy()
+	{
+		return false;
+	}
     
     [SecurityCritical]
     internal static void RunAppExitCallbacks()
@@ -535,9 +690,8 @@ internal partial class Module1
     [SecuritySafeCritical]
     internal unsafe static string GetErrorMessage(bc* t)
     {
-        // The first 4 bytes of the object hold a GCHandle stored as a 32-bit int, so this layout
-        // assumes 32-bit handle values.
-        IntPtr target = new IntPtr(*(int*)t);
+        // The first pointer-sized field of the object holds a GCHandle.
+        IntPtr target = *(IntPtr*)t;
         GCHandle fromIntPtr = (GCHandle)target;
 
         return (string)fromIntPtr.Target;
@@ -547,7 +701,7 @@ internal partial class Module1
     [SecurityCritical]
     internal unsafe static bc* SetErrorMessage(bc* t, string message)
     {
-        IntPtr target = new IntPtr(*(int*)t);
+        IntPtr target = *(IntPtr*)t;
         GCHandle fromIntPtr = (GCHandle)target;
         fromIntPtr.Target = (object)message;
         return t;
@@ -557,10 +711,10 @@ internal partial class Module1
     [DebuggerStepThrough]
     internal unsafe static void FreeErrorMessage(bc* t)
     {
-        IntPtr target = new IntPtr(*(int*)t);
+        IntPtr target = *(IntPtr*)t;
         GCHandle fromIntPtr = (GCHandle)target;
         fromIntPtr.Free();
-        *(int*)t = 0;
+        *(IntPtr*)t = IntPtr.Zero;
     }
     
     [DebuggerStepThrough]
@@ -570,7 +724,7 @@ internal partial class Module1
         // A normal handle to null is allocated up front so SetErrorMessage can later replace its
         // target without allocating.
         IntPtr intPtr = (IntPtr)GCHandle.Alloc((object)null);
-        *(int*)t = (int)intPtr;
+        *(IntPtr*)t = intPtr;
         return t;
     }
     
@@ -690,6 +844,33 @@ internal partial class Module1
     {
         Module1.RemoveLockReference();
     }
+
+	/// <summary>
+	/// The lock object is kept through a GCHandle whose value lockHandle holds.
+	/// </summary>
+	[SecurityCritical]
+	internal unsafe static void jh(object value)
+	{
+		Module1.lockHandle = GCHandle.ToIntPtr(GCHandle.Alloc(value)).ToPointer();
+	}
+
+	[SecurityCritical]
+	internal static object ji()
+	{
+		ValueType handle = Module1.GetLockHandle();
+		return handle != null ? ((GCHandle)handle).Target : null;
+	}
+
+	[SecurityCritical]
+	internal unsafe static void jj()
+	{
+		ValueType handle = Module1.GetLockHandle();
+		if (handle != null)
+		{
+			((GCHandle)handle).Free();
+			Module1.lockHandle = null;
+		}
+	}
     
     [SecurityCritical]
     internal unsafe static int _atexit_helper(delegate*<void> func, uint* __pexit_list_size,
@@ -711,17 +892,15 @@ internal partial class Module1
                     delegate*<void>* end = (delegate*<void>*)Module1.DecodePointer(*__ponexitend_e);
                     int usedBytes = (int)((byte*)end - (byte*)begin);
                     // The list is full when the slots in use reach capacity minus one; used slots
-                    // are the byte distance divided by 4, so each entry is treated as a 4-byte
-                    // pointer.
-                    if (*__pexit_list_size - 1U < (uint)usedBytes >> 2)
+                    // are the byte distance divided by the pointer size.
+                    if (*__pexit_list_size - 1U < (uint)usedBytes / (uint)IntPtr.Size)
                     {
                         try
                         {
-                            uint currentBytes = *__pexit_list_size * 4U;
-                            // Growth doubles the list but adds at most 2048 bytes per step; for
-                            // example 32 slots (128 bytes) grow to 256 bytes, while 1024 slots
-                            // (4096 bytes) grow only to 6144 bytes.
-                            uint growthBytes = currentBytes < 2048U ? currentBytes : 2048U;
+                            uint currentBytes = *__pexit_list_size * (uint)IntPtr.Size;
+                            // Growth doubles the list but adds at most 512 slots per step; for
+                            // example 32 slots grow to 64, while 1024 slots grow only to 1536.
+                            uint growthBytes = currentBytes < 512U * (uint)IntPtr.Size ? currentBytes : 512U * (uint)IntPtr.Size;
                             IntPtr newList = Marshal.ReAllocHGlobal(new IntPtr((void*)begin), new IntPtr((int)(currentBytes + growthBytes)));
                             // The end pointer is rebuilt from the byte offset because the
                             // reallocation may move the block, leaving the old begin and end
@@ -733,7 +912,7 @@ internal partial class Module1
                         }
                         catch (OutOfMemoryException)
                         {
-                            IntPtr newList = Marshal.ReAllocHGlobal(new IntPtr((void*)begin), new IntPtr((int)(*__pexit_list_size * 4U + 8U)));
+                            IntPtr newList = Marshal.ReAllocHGlobal(new IntPtr((void*)begin), new IntPtr((int)((*__pexit_list_size + 4U) * (uint)IntPtr.Size)));
                             end = (delegate*<void>*)((byte*)newList.ToPointer() + usedBytes);
                             begin = (delegate*<void>*)newList.ToPointer();
                             *__pexit_list_size = *__pexit_list_size + 4U;
@@ -765,9 +944,9 @@ internal partial class Module1
         int num = 0;
         if (Module1.AcquireLockReference() == flag)
         {
-            // Both exit lists start with 128 bytes, which holds 32 four-byte entries, matching the
-            // initial size of 32 set below.
-            IntPtr intPtr = Marshal.AllocHGlobal(128);
+            // Both exit lists start with room for 32 pointer-sized entries, matching the initial
+            // size of 32 set below.
+            IntPtr intPtr = Marshal.AllocHGlobal(32 * IntPtr.Size);
             Module1.fp = (delegate*<void>*)Module1.EncodePointer((void*)intPtr);
             Module1.ft = Module1.fp;
             Module1.fq = 32U;
@@ -783,7 +962,7 @@ internal partial class Module1
         bool flag = true;
         if (Module1.AcquireLockReference() == flag)
         {
-            IntPtr intPtr = Marshal.AllocHGlobal(128);
+            IntPtr intPtr = Marshal.AllocHGlobal(32 * IntPtr.Size);
             Module1.__onexitbegin_app_domain = (delegate*<void>*)Module1.EncodePointer((void*)intPtr);
             // An empty list has begin equal to end; both hold the same encoded pointer.
             Module1.__onexitend_app_domain = Module1.__onexitbegin_app_domain;
@@ -793,6 +972,44 @@ internal partial class Module1
         // obtained and the list was not allocated.
         return 1;
     }
+
+	[SecurityCritical]
+	internal unsafe static void _exit_callback()
+	{
+		Module1.RunExitList(ref Module1.fq, ref Module1.ft, ref Module1.fp);
+	}
+
+	[SecurityCritical]
+	internal unsafe static void _app_exit_callback()
+	{
+		Module1.RunExitList(ref Module1.__exit_list_size_app_domain, ref Module1.__onexitend_app_domain, ref Module1.__onexitbegin_app_domain);
+	}
+
+	/// <summary>
+	/// An exit list runs once, last registered first; then it is freed and its lock reference
+	/// released.
+	/// </summary>
+	[SecurityCritical]
+	internal unsafe static void RunExitList(ref uint size, ref delegate*<void>* end, ref delegate*<void>* begin)
+	{
+		if (size == 0U)
+			return;
+		delegate*<void>* first = (delegate*<void>*)Module1.DecodePointer(begin);
+		delegate*<void>* last = (delegate*<void>*)Module1.DecodePointer(end);
+		if (first != null && last > first)
+		{
+			do
+			{
+				last--;
+				(*last)();
+			}
+			while (last > first);
+		}
+		Marshal.FreeHGlobal(new IntPtr((void*)first));
+		begin = end = (delegate*<void>*)Module1.EncodePointer(null);
+		size = 0U;
+		Module1.ReleaseLockReference();
+	}
 
     [DebuggerStepThrough]
     internal static ModuleHandle GetThisModuleHandle()

@@ -241,6 +241,24 @@ namespace AMOSNLP
 		}
 
 		/// <summary>
+		/// The attribute lists are empty, so no attribute is found.
+		/// </summary>
+		public unsafe AOSNLP.retcode GetVariableAttr(int var_offset, sbyte* attr_name, AOSNumericNLPESO.ATattr_value* attr_value)
+		{
+			return AOSNLP.retcode.AOSNLP_ERROR;
+		}
+
+		public unsafe AOSNLP.retcode GetConstrAttr(int c_offset, sbyte* attr_name, AOSNumericNLPESO.ATattr_value* attr_value)
+		{
+			return AOSNLP.retcode.AOSNLP_ERROR;
+		}
+
+		public unsafe AOSNLP.retcode GetObjAttr(sbyte* attr_name, AOSNumericNLPESO.ATattr_value* attr_value)
+		{
+			return AOSNLP.retcode.AOSNLP_ERROR;
+		}
+
+		/// <summary>
 		/// The arrays stay pinned until ReleaseResources, so the native pointers handed out remain
 		/// valid for this object's lifetime.
 		/// </summary>
@@ -309,6 +327,29 @@ namespace AMOSNLP
 				while (j < m_nIneqConstr + m_nEqConstr);
 			}
 			return (m_pManESO.SetLagrangeMultipliers(array, array2) != 0) ? AOSNLP.retcode.AOSNLP_ERROR : AOSNLP.retcode.AOSNLP_OK;
+		}
+
+		/// <summary>
+		/// m_list gets the indices of a native list: the count at 0, the index array at 8. No list,
+		/// or an empty one, leaves m_list empty, which means all variables.
+		/// </summary>
+		private unsafe void PopulateList(AOSNumericNLPESO.List* aoslist)
+		{
+			m_list.Clear();
+			if (aoslist == null)
+			{
+				return;
+			}
+			int i = 0;
+			if (0 < *(int*)aoslist)
+			{
+				do
+				{
+					m_list.Add((*(int**)((byte*)aoslist + 8))[i]);
+					i++;
+				}
+				while (i < *(int*)aoslist);
+			}
 		}
 
 		private static unsafe sbyte* DuplicateString(sbyte* source)

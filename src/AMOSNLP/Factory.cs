@@ -13,6 +13,15 @@ namespace AMOSNLP
 		private unsafe HINSTANCE__* m_Library;
 
 		/// <summary>
+		/// The solver component and its NLP system factory are kept until ReleaseResources.
+		/// </summary>
+		public unsafe Factory()
+		{
+			m_pSC = SolverLibrary.CreateSolverComponent();
+			m_pAOSFactory = m_pSC->table->GetNLPSystemFactory(m_pSC);
+		}
+
+		/// <summary>
 		/// Any nonzero result from Optimizer.CreateInstance is reported to messagesHandler and
 		/// returned as AM_NLP_ERROR. createdSolver keeps whatever CreateInstance left in it.
 		/// </summary>
@@ -24,6 +33,16 @@ namespace AMOSNLP
 				return AMNLPretcode.AM_NLP_ERROR;
 			}
 			return AMNLPretcode.AM_NLP_OK;
+		}
+
+		private unsafe void ReleaseResources()
+		{
+			if (m_pSC != null)
+			{
+				m_pSC->table->Release(m_pSC);
+				m_pSC = null;
+				m_pAOSFactory = null;
+			}
 		}
 
 		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
