@@ -95,10 +95,12 @@ namespace Example
 
 		public AMOS_OptimizationSign GetOptimSign() => AMOS_OptimizationSign.AMOS_MINIMIZE;
 
+		public double Objective => (X[0] - A) * (X[0] - A) + (X[1] - B) * (X[1] - B);
+
 		/// <summary>Writes the model's values at X where the solver reads them.</summary>
 		public void Evaluate(IAMOSNonLinearProgramESOResults results)
 		{
-			results.Objective = (X[0] - A) * (X[0] - A) + (X[1] - B) * (X[1] - B);
+			results.Objective = Objective;
 			results.ObjectiveGradient[0] = 2 * (X[0] - A);
 			results.ObjectiveGradient[1] = 2 * (X[1] - B);
 			results.ObjectiveHessianDiagonal[0] = 2;
@@ -148,7 +150,7 @@ namespace Example
 				return 1;
 			}
 			Console.WriteLine(FormattableString.Invariant($"iterations {results.Iterations}"));
-			Console.WriteLine(FormattableString.Invariant($"x0 = {model.X[0]:F4}, x1 = {model.X[1]:F4}, objective = {(model.X[0] - model.A) * (model.X[0] - model.A) + (model.X[1] - model.B) * (model.X[1] - model.B):F4}"));
+			Console.WriteLine(FormattableString.Invariant($"x0 = {model.X[0]:F4}, x1 = {model.X[1]:F4}, objective = {model.Objective:F4}"));
 			Console.WriteLine(FormattableString.Invariant($"multipliers: sum {model.ConstraintMultipliers[0]:F4}, difference {model.ConstraintMultipliers[1]:F4}, bounds {string.Join(" ", Array.ConvertAll(model.BoundMultipliers, v => v.ToString("F4", CultureInfo.InvariantCulture)))}"));
 			return 0;
 		}
