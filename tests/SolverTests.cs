@@ -29,6 +29,21 @@ public unsafe class SolverTests
 		public new AMOS_OptimizationSign GetOptimSign() => AMOS_OptimizationSign.AMOS_MAXIMIZE;
 	}
 
+	// glibc's heap figures; the eighth is the number of bytes in use.
+	private struct HeapInfo
+	{
+		public fixed ulong Fields[10];
+	}
+
+	[DllImport("libc")]
+	private static extern HeapInfo mallinfo2();
+
+	private static long HeapInUse()
+	{
+		HeapInfo info = mallinfo2();
+		return (long)info.Fields[7];
+	}
+
 	private static Optimizer Create(Model model, Recorder messages)
 	{
 		IAMOSNLPSolver solver = null;
@@ -183,5 +198,12 @@ public unsafe class SolverTests
 		GC.WaitForPendingFinalizers();
 		GC.Collect();
 		Assert.All(watched, reference => Assert.False(reference.IsAlive));
+
+		long before = HeapInUse();
+		for (int i = 0; i < 100000; i++)
+		{
+			new ESOFacade(new Model(1, 2, 2, 0, 10)).Dispose();
+		}
+		Assert.InRange(HeapInUse() - before, long.MinValue, 1 << 20);
 	}
 }

@@ -53,8 +53,8 @@ namespace AMOSNLP
 
 		/// <summary>
 		/// The sizes are read once, and every buffer below is sized from them. Variable and
-		/// constraint names are copied into native ANSI strings that this object owns and frees in
-		/// ReleaseResources.
+		/// constraint names are copied into native ANSI strings that this object owns and frees, with
+		/// the two tables that hold them, in ReleaseResources.
 		/// </summary>
 		public unsafe ESOFacade(IAMOSNonLinearProgramESO pManESO)
 		{
@@ -386,6 +386,8 @@ namespace AMOSNLP
 				}
 				while (j < m_nIneqConstr + m_nEqConstr);
 			}
+			Marshal.FreeHGlobal((IntPtr)(void*)var_names_CA);
+			Marshal.FreeHGlobal((IntPtr)(void*)constr_names_CA);
 			// The pins exist only if GetConstrJacStruct ran, which is why each free is guarded.
 			if (m_gchIrn.IsAllocated)
 			{
