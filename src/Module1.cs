@@ -22,8 +22,6 @@ using System.Threading;
 
 internal partial class Module1
 {
-	private const int EvaluationNotSupported = -3;
-
 	[FixedAddressValueType]
 	internal static Progress startupProgress1;
 	[FixedAddressValueType]
@@ -163,40 +161,40 @@ internal partial class Module1
         // Success is always reported here; any failure inside the facade can only surface as an
         // exception.
         facade.SetVariables(list, var_values);
-        return 0;
+        return ATretcode.AT_OK;
     }
     
     internal unsafe static ATretcode GetVariables(AMOSNLP.AOSNLPESO* t, AOSNumericNLPESO.List* list, double* var_values_CA)
     {
         ESOFacade facade = AMOSCommon.Utils.HandleToObject(*(long*)((byte*)t + 16)) as ESOFacade;
         facade.GetVariables(list, var_values_CA);
-        return 0;
+        return ATretcode.AT_OK;
     }
     
     internal unsafe static ATretcode GetVariableName(AMOSNLP.AOSNLPESO* t, int var_offset, sbyte** var_name_CA)
     {
         ESOFacade facade = AMOSCommon.Utils.HandleToObject(*(long*)((byte*)t + 16)) as ESOFacade;
         facade.GetVariableName(var_offset, var_name_CA);
-        return 0;
+        return ATretcode.AT_OK;
     }
     
     internal unsafe static ATretcode GetConstrName(AMOSNLP.AOSNLPESO* t, int c_offset, sbyte** c_name_CA)
     {
         ESOFacade facade = AMOSCommon.Utils.HandleToObject(*(long*)((byte*)t + 16)) as ESOFacade;
         facade.GetConstrName(c_offset, c_name_CA);
-        return 0;
+        return ATretcode.AT_OK;
     }
     
     internal unsafe static AOSNLP.retcode GetVariableAttrList(AMOSNLP.AOSNLPESO* t, int* n_attr, AOSNumericNLPESO.Attribute* v_attr_list_CA)
     {
         *n_attr = 0;
-        return 0;
+        return AOSNLP.retcode.AOSNLP_OK;
     }
     
     internal unsafe static AOSNLP.retcode GetObjAttrList(AMOSNLP.AOSNLPESO* t, int* n_attr, AOSNumericNLPESO.Attribute* o_attr_list_CA)
     {
         *n_attr = 0;
-        return 0;
+        return AOSNLP.retcode.AOSNLP_OK;
     }
     
     internal unsafe static AOSNLP.retcode GetVariableAttr(AMOSNLP.AOSNLPESO* t, int var_offset, sbyte* attr_name, AOSNumericNLPESO.ATattr_value* attr_value)
@@ -214,7 +212,7 @@ internal partial class Module1
     internal unsafe static AOSNLP.retcode GetConstrAttrList(AMOSNLP.AOSNLPESO* t, int* n_attr, AOSNumericNLPESO.Attribute* c_attr_list_CA)
     {
         *n_attr = 0;
-        return 0;
+        return AOSNLP.retcode.AOSNLP_OK;
     }
     
     internal unsafe static AOSNLP.retcode GetConstrAttr(AMOSNLP.AOSNLPESO* t, int c_offset, sbyte* attr_name, AOSNumericNLPESO.ATattr_value* attr_value)
@@ -231,9 +229,9 @@ internal partial class Module1
     
     internal unsafe static AOSNLP.retcode Evaluate(AMOSNLP.AOSNLPESO* t, AOSNumericNLPESO.Eval_data* edata, int task)
     {
-        // Evaluation through this interface is always refused with a fixed code of -3, whatever
+        // Evaluation through this interface is always refused as not implemented, whatever
         // the task.
-        return (AOSNLP.retcode)EvaluationNotSupported;
+        return AOSNLP.retcode.AOSNLP_NOT_IMPLEMENTED;
     }
     
     internal unsafe static ATretcode GetConstrJacStruct(AMOSNLP.AOSNLPESO* t, int** irows, int** icols, EJacobianEntryType** icomp)
@@ -270,7 +268,7 @@ internal partial class Module1
         *obj_nonzeros = objFacade.m_nObjNz;
         ESOFacade constrFacade = AMOSCommon.Utils.HandleToObject(*(long*)((byte*)t + 16)) as ESOFacade;
         *constr_nonzeros = constrFacade.m_nConstrNz;
-        return 0;
+        return AOSNLP.retcode.AOSNLP_OK;
     }
     
     internal unsafe static ESOFacade GetFacade(AMOSNLP.AOSNLPESO* t)
@@ -337,7 +335,7 @@ internal partial class Module1
         string message = string.Format("NLP>{0}", (object)new string(messasge));
         // Byte offset 8 of the native handler holds the handle of the managed messages handler.
         AMOSCommon.Utils.HandleToMessagesHandler(*(long*)((byte*)t + 8)).WriteToOutputDevice(message);
-        return 0;
+        return ATretcode.AT_OK;
     }
     
     internal unsafe static void FlushMessages(AMOSNLP.MessagesHandler* t)
