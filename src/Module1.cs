@@ -99,8 +99,8 @@ internal partial class Module1
     {
         hp(t);
         if ((flags & 1U) != 0U)
-            Module1.delete((void*)t);
-        return (void*)t;
+            Module1.delete(t);
+        return t;
     }
     
     internal unsafe static int IsEqualGUID(_GUID* rguid1, _GUID* rguid2)
@@ -264,17 +264,15 @@ internal partial class Module1
     
     internal unsafe static AOSNLP.retcode GetNonzeros(AMOSNLP.AOSNLPESO* t, int* obj_nonzeros, int* constr_nonzeros)
     {
-        ESOFacade objFacade = AMOSCommon.Utils.HandleToObject(*(long*)((byte*)t + 16)) as ESOFacade;
-        *obj_nonzeros = objFacade.m_nObjNz;
-        ESOFacade constrFacade = AMOSCommon.Utils.HandleToObject(*(long*)((byte*)t + 16)) as ESOFacade;
-        *constr_nonzeros = constrFacade.m_nConstrNz;
+        ESOFacade facade = AMOSCommon.Utils.HandleToObject(*(long*)((byte*)t + 16)) as ESOFacade;
+        *obj_nonzeros = facade.m_nObjNz;
+        *constr_nonzeros = facade.m_nConstrNz;
         return AOSNLP.retcode.AOSNLP_OK;
     }
     
     internal unsafe static ESOFacade GetFacade(AMOSNLP.AOSNLPESO* t)
     {
-        ESOFacade facade = AMOSCommon.Utils.HandleToObject(*(long*)((byte*)t + 16)) as ESOFacade;
-        return facade;
+        return AMOSCommon.Utils.HandleToObject(*(long*)((byte*)t + 16)) as ESOFacade;
     }
 
 	/// <summary>
@@ -312,7 +310,7 @@ internal partial class Module1
 			Module1.esoTable = table;
 		}
 		*(void***)t = Module1.esoTable;
-		*(long*)((byte*)t + 16) = (long)GCHandle.ToIntPtr(GCHandle.Alloc((object)facade));
+		*(long*)((byte*)t + 16) = (long)GCHandle.ToIntPtr(GCHandle.Alloc(facade));
 		facade.GetProblemDimensions((int*)((byte*)t + 24), (int*)((byte*)t + 28), (int*)((byte*)t + 32), (int*)((byte*)t + 36), (int*)((byte*)t + 40));
 		*(int*)((byte*)t + 44) = 1;
 		return t;
@@ -325,14 +323,14 @@ internal partial class Module1
 	{
 		Module1.GetFacade(t).Dispose();
 		GCHandle.FromIntPtr(new IntPtr(*(long*)((byte*)t + 16))).Free();
-		Module1.delete((void*)t);
+		Module1.delete(t);
 	}
     
     internal unsafe static ATretcode WriteMessage(AMOSNLP.MessagesHandler* t, sbyte* messasge)
     {
         // Solver output is prefixed with "NLP>" so it can be told apart in the shared output
         // device.
-        string message = string.Format("NLP>{0}", (object)new string(messasge));
+        string message = string.Format("NLP>{0}", new string(messasge));
         // Byte offset 8 of the native handler holds the handle of the managed messages handler.
         AMOSCommon.Utils.HandleToMessagesHandler(*(long*)((byte*)t + 8)).WriteToOutputDevice(message);
         return ATretcode.AT_OK;
@@ -358,7 +356,7 @@ internal partial class Module1
 			Module1.messagesTable = table;
 		}
 		*(void***)t = Module1.messagesTable;
-		*(long*)((byte*)t + 8) = (long)GCHandle.ToIntPtr(GCHandle.Alloc((object)handler));
+		*(long*)((byte*)t + 8) = (long)GCHandle.ToIntPtr(GCHandle.Alloc(handler));
 		return t;
 	}
 
@@ -899,7 +897,7 @@ internal partial class Module1
                             // Growth doubles the list but adds at most 512 slots per step; for
                             // example 32 slots grow to 64, while 1024 slots grow only to 1536.
                             uint growthBytes = currentBytes < 512U * (uint)IntPtr.Size ? currentBytes : 512U * (uint)IntPtr.Size;
-                            IntPtr newList = Marshal.ReAllocHGlobal(new IntPtr((void*)begin), new IntPtr((int)(currentBytes + growthBytes)));
+                            IntPtr newList = Marshal.ReAllocHGlobal(new IntPtr(begin), new IntPtr((int)(currentBytes + growthBytes)));
                             // The end pointer is rebuilt from the byte offset because the
                             // reallocation may move the block, leaving the old begin and end
                             // invalid.
@@ -910,7 +908,7 @@ internal partial class Module1
                         }
                         catch (OutOfMemoryException)
                         {
-                            IntPtr newList = Marshal.ReAllocHGlobal(new IntPtr((void*)begin), new IntPtr((int)((*__pexit_list_size + 4U) * (uint)IntPtr.Size)));
+                            IntPtr newList = Marshal.ReAllocHGlobal(new IntPtr(begin), new IntPtr((int)((*__pexit_list_size + 4U) * (uint)IntPtr.Size)));
                             end = (delegate*<void>*)((byte*)newList.ToPointer() + usedBytes);
                             begin = (delegate*<void>*)newList.ToPointer();
                             *__pexit_list_size = *__pexit_list_size + 4U;
@@ -919,8 +917,8 @@ internal partial class Module1
                     *end = func;
                     end++;
                     registered = func;
-                    *__ponexitbegin_e = (delegate*<void>*)Module1.EncodePointer((void*)begin);
-                    *__ponexitend_e = (delegate*<void>*)Module1.EncodePointer((void*)end);
+                    *__ponexitbegin_e = (delegate*<void>*)Module1.EncodePointer(begin);
+                    *__ponexitend_e = (delegate*<void>*)Module1.EncodePointer(end);
                 }
                 catch (OutOfMemoryException)
                 {
@@ -938,9 +936,8 @@ internal partial class Module1
     [DebuggerStepThrough]
     internal unsafe static int _initatexit_m()
     {
-        bool flag = true;
         int num = 0;
-        if (Module1.AcquireLockReference() == flag)
+        if (Module1.AcquireLockReference())
         {
             // Both exit lists start with room for 32 pointer-sized entries, matching the initial
             // size of 32 set below.
@@ -957,8 +954,7 @@ internal partial class Module1
     [DebuggerStepThrough]
     internal unsafe static int _initatexit_app_domain()
     {
-        bool flag = true;
-        if (Module1.AcquireLockReference() == flag)
+        if (Module1.AcquireLockReference())
         {
             IntPtr intPtr = Marshal.AllocHGlobal(32 * IntPtr.Size);
             Module1.__onexitbegin_app_domain = (delegate*<void>*)Module1.EncodePointer((void*)intPtr);
@@ -1003,7 +999,7 @@ internal partial class Module1
 			}
 			while (last > first);
 		}
-		Marshal.FreeHGlobal(new IntPtr((void*)first));
+		Marshal.FreeHGlobal(new IntPtr(first));
 		begin = end = (delegate*<void>*)Module1.EncodePointer(null);
 		size = 0U;
 		Module1.ReleaseLockReference();

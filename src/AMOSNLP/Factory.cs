@@ -57,7 +57,7 @@ namespace AMOSNLP
 		public void Dispose()
 		{
 			Dispose(true);
-			GC.SuppressFinalize((object)this);
+			GC.SuppressFinalize(this);
 		}
 	}
 }
