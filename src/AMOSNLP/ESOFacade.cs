@@ -58,8 +58,6 @@ namespace AMOSNLP
 		/// </summary>
 		public unsafe ESOFacade(IAMOSNonLinearProgramESO pManESO)
 		{
-			string text = null;
-			string text2 = null;
 			m_pManESO = pManESO;
 			m_nVars = m_pManESO.GetNumVars();
 			m_nEqConstr = m_pManESO.GetNumEqConstr();
@@ -84,13 +82,12 @@ namespace AMOSNLP
 			{
 				do
 				{
-					text = "";
-					m_pManESO.GetVariableName(i, out text);
+					m_pManESO.GetVariableName(i, out string name);
 					// This is a temporary native copy. The stored string is a separate HGlobal
 					// allocation made by DuplicateString, so this one is freed right away.
-					sbyte* intPtr = (sbyte*)(void*)Marshal.StringToHGlobalAnsi(text);
-					var_names_CA[i] = DuplicateString(intPtr);
-					Marshal.FreeHGlobal((IntPtr)(void*)intPtr);
+					sbyte* copy = (sbyte*)Marshal.StringToHGlobalAnsi(name);
+					var_names_CA[i] = DuplicateString(copy);
+					Marshal.FreeHGlobal((IntPtr)copy);
 					i++;
 				}
 				while (i < m_nVars);
@@ -100,11 +97,10 @@ namespace AMOSNLP
 			{
 				do
 				{
-					text2 = "";
-					m_pManESO.GetConstrName(j, out text2);
-					sbyte* ptr = (sbyte*)(void*)Marshal.StringToHGlobalAnsi(text2);
-					constr_names_CA[j] = DuplicateString(ptr);
-					Marshal.FreeHGlobal((IntPtr)(void*)ptr);
+					m_pManESO.GetConstrName(j, out string name);
+					sbyte* copy = (sbyte*)Marshal.StringToHGlobalAnsi(name);
+					constr_names_CA[j] = DuplicateString(copy);
+					Marshal.FreeHGlobal((IntPtr)copy);
 					j++;
 				}
 				while (j < m_nIneqConstr + m_nEqConstr);
@@ -122,13 +118,10 @@ namespace AMOSNLP
 
 		public unsafe ATretcode GetBounds(AOSNumericNLPESO.List* aoslist, double* lowerb_CA, double* upperb_CA)
 		{
-			double[] array = null;
-			double[] array2 = null;
 			PopulateList(aoslist);
-			int nVars = m_nVars;
-			array = new double[nVars];
-			array2 = new double[nVars];
-			m_pManESO.GetBounds(m_list, ref array, ref array2);
+			double[] lower = new double[m_nVars];
+			double[] upper = new double[m_nVars];
+			m_pManESO.GetBounds(m_list, ref lower, ref upper);
 			// An empty list falls back to all m_nVars entries.
 			int count = m_list.Count;
 			if (count == 0)
@@ -138,17 +131,11 @@ namespace AMOSNLP
 			int i = 0;
 			if (0 < count)
 			{
-				double* ptr = upperb_CA;
-				// num is the byte distance from the upper buffer to the lower one. One walking
-				// pointer fills both, so lowerb_CA[i] gets the lower bound and upperb_CA[i] gets
-				// the upper bound.
-				int num = (int)((long)(sbyte*)lowerb_CA - (long)(sbyte*)upperb_CA);
 				do
 				{
-					*(double*)((sbyte*)ptr + num) = array[i];
-					*ptr = array2[i];
+					lowerb_CA[i] = lower[i];
+					upperb_CA[i] = upper[i];
 					i++;
-					ptr++;
 				}
 				while (i < count);
 			}
@@ -199,22 +186,21 @@ namespace AMOSNLP
 
 		/// <summary>
 		/// Every entry the managed model returns is copied. c_group_list_CA must have room for
-		/// array.Length ints.
+		/// groupList.Length ints.
 		/// </summary>
 		public unsafe ATretcode GetConstrGroups(int* n_c_groups, int* c_group_list_CA)
 		{
-			int[] array = null;
-			m_pManESO.GetConstrGroups(out var num, out array);
-			*n_c_groups = num;
+			m_pManESO.GetConstrGroups(out int groups, out int[] groupList);
+			*n_c_groups = groups;
 			int i = 0;
-			if (0 < array.Length)
+			if (0 < groupList.Length)
 			{
 				do
 				{
-					c_group_list_CA[i] = array[i];
+					c_group_list_CA[i] = groupList[i];
 					i++;
 				}
-				while (i < array.Length);
+				while (i < groupList.Length);
 			}
 			return ATretcode.AT_OK;
 		}
@@ -282,14 +268,14 @@ namespace AMOSNLP
 		/// </summary>
 		public unsafe ATretcode GetObjGradStruct(int* grad_struct_CA)
 		{
-			int[] array = new int[m_nObjNz];
-			m_pManESO.GetObjGradStruct(array);
+			int[] gradStruct = new int[m_nObjNz];
+			m_pManESO.GetObjGradStruct(gradStruct);
 			int i = 0;
 			if (0 < m_nObjNz)
 			{
 				do
 				{
-					grad_struct_CA[i] = array[i];
+					grad_struct_CA[i] = gradStruct[i];
 					i++;
 				}
 				while (i < m_nObjNz);
@@ -303,30 +289,30 @@ namespace AMOSNLP
 		/// </summary>
 		public unsafe AOSNLP.retcode SetLagrangeMultipliers(double* varbound_multipliers, double* constr_multipliers)
 		{
-			int num = m_nVars * 2;
-			double[] array = new double[num];
-			double[] array2 = new double[m_nIneqConstr + m_nEqConstr];
+			int nBoundMultipliers = m_nVars * 2;
+			double[] boundMultipliers = new double[nBoundMultipliers];
+			double[] constrMultipliers = new double[m_nIneqConstr + m_nEqConstr];
 			int i = 0;
-			if (0 < num)
+			if (0 < nBoundMultipliers)
 			{
 				do
 				{
-					array[i] = varbound_multipliers[i];
+					boundMultipliers[i] = varbound_multipliers[i];
 					i++;
 				}
-				while (i < m_nVars << 1);
+				while (i < nBoundMultipliers);
 			}
 			int j = 0;
 			if (0 < m_nIneqConstr + m_nEqConstr)
 			{
 				do
 				{
-					array2[j] = constr_multipliers[j];
+					constrMultipliers[j] = constr_multipliers[j];
 					j++;
 				}
 				while (j < m_nIneqConstr + m_nEqConstr);
 			}
-			return (m_pManESO.SetLagrangeMultipliers(array, array2) != 0) ? AOSNLP.retcode.AOSNLP_ERROR : AOSNLP.retcode.AOSNLP_OK;
+			return (m_pManESO.SetLagrangeMultipliers(boundMultipliers, constrMultipliers) != 0) ? AOSNLP.retcode.AOSNLP_ERROR : AOSNLP.retcode.AOSNLP_OK;
 		}
 
 		/// <summary>
@@ -386,8 +372,8 @@ namespace AMOSNLP
 				}
 				while (j < m_nIneqConstr + m_nEqConstr);
 			}
-			Marshal.FreeHGlobal((IntPtr)(void*)var_names_CA);
-			Marshal.FreeHGlobal((IntPtr)(void*)constr_names_CA);
+			Marshal.FreeHGlobal((IntPtr)var_names_CA);
+			Marshal.FreeHGlobal((IntPtr)constr_names_CA);
 			// The pins exist only if GetConstrJacStruct ran, which is why each free is guarded.
 			if (m_gchIrn.IsAllocated)
 			{
@@ -414,7 +400,7 @@ namespace AMOSNLP
 		public void Dispose()
 		{
 			Dispose(true);
-			GC.SuppressFinalize((object)this);
+			GC.SuppressFinalize(this);
 		}
 	}
 }
