@@ -73,23 +73,23 @@ internal partial class Module1
 	[SuppressUnmanagedCodeSecurity]
 	public static extern unsafe void* EncodePointer(void* _Ptr);
 	[SuppressUnmanagedCodeSecurity]
-	internal static unsafe void delete(void* p0) => Marshal.FreeHGlobal((IntPtr)p0);
+	internal static unsafe void delete(void* block) => Marshal.FreeHGlobal((IntPtr)block);
 	[SuppressUnmanagedCodeSecurity]
-	internal static unsafe void* @new(uint p0) => (void*)Marshal.AllocHGlobal((IntPtr)p0);
+	internal static unsafe void* @new(uint size) => (void*)Marshal.AllocHGlobal((IntPtr)size);
 	[DllImport("KERNEL32.dll", CallingConvention = CallingConvention.StdCall, EntryPoint = "FreeLibrary", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
-	internal static extern unsafe int FreeLibrary(HINSTANCE__* p0);
+	internal static extern unsafe int FreeLibrary(HINSTANCE__* module);
 	[SuppressUnmanagedCodeSecurity]
-	internal static unsafe void* AllocateArray(uint p0) => Module1.@new(p0);
+	internal static unsafe void* AllocateArray(uint size) => Module1.@new(size);
 	[DllImport("KERNEL32.dll", CallingConvention = CallingConvention.StdCall, EntryPoint = "LoadLibraryA", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
-	internal static extern unsafe HINSTANCE__* LoadLibraryA(sbyte* p0);
+	internal static extern unsafe HINSTANCE__* LoadLibraryA(sbyte* fileName);
 	[DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "_cexit", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern void _cexit();
 	[DllImport("KERNEL32.dll", CallingConvention = CallingConvention.StdCall, EntryPoint = "Sleep", SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
-	internal static extern void Sleep(uint p0);
+	internal static extern void Sleep(uint milliseconds);
     
     /// <summary>
     /// Teardown always runs; the memory is freed only when bit 0 of flags is set, and the pointer
@@ -326,11 +326,11 @@ internal partial class Module1
 		Module1.delete(t);
 	}
     
-    internal unsafe static ATretcode WriteMessage(AMOSNLP.MessagesHandler* t, sbyte* messasge)
+    internal unsafe static ATretcode WriteMessage(AMOSNLP.MessagesHandler* t, sbyte* text)
     {
         // Solver output is prefixed with "NLP>" so it can be told apart in the shared output
         // device.
-        string message = string.Format("NLP>{0}", new string(messasge));
+        string message = string.Format("NLP>{0}", new string(text));
         // Byte offset 8 of the native handler holds the handle of the managed messages handler.
         AMOSCommon.Utils.HandleToMessagesHandler(*(long*)((byte*)t + 8)).WriteToOutputDevice(message);
         return ATretcode.AT_OK;
@@ -394,8 +394,8 @@ internal partial class Module1
         byte* bytes = (byte*)guid;
         // The first 4 bytes form the 32-bit field and the next two pairs the 16-bit fields, read
         // in native byte order, followed by 8 single bytes.
-        Guid guid1 = new Guid((uint)*(int*)bytes, *(ushort*)(bytes + 4), *(ushort*)(bytes + 6), bytes[8], bytes[9], bytes[10], bytes[11], bytes[12], bytes[13], bytes[14], bytes[15]);
-        return guid1;
+        Guid converted = new Guid((uint)*(int*)bytes, *(ushort*)(bytes + 4), *(ushort*)(bytes + 6), bytes[8], bytes[9], bytes[10], bytes[11], bytes[12], bytes[13], bytes[14], bytes[15]);
+        return converted;
     }
     
     [return: MarshalAs(UnmanagedType.U1)]
@@ -610,9 +610,9 @@ internal partial class Module1
             return;
         // Only the caller that brings the shared count to zero runs the final native teardown;
         // others still run the app-domain exit callbacks.
-        bool flag = Interlocked.Decrement(ref Module1.ez) == 0;
+        bool lastDomain = Interlocked.Decrement(ref Module1.ez) == 0;
         Module1.RunAppExitCallbacks();
-        if (!flag)
+        if (!lastDomain)
             return;
         Module1.iv();
     }
@@ -626,9 +626,9 @@ internal partial class Module1
         {
             // This mirrors OnDomainUnload so a failed load undoes the count increment made during
             // initialization.
-            bool flag = Interlocked.Decrement(ref Module1.ez) == 0;
+            bool lastDomain = Interlocked.Decrement(ref Module1.ez) == 0;
             Module1.RunAppExitCallbacks();
-            if (!flag)
+            if (!lastDomain)
                 return;
             Module1.iv();
         }
@@ -656,7 +656,7 @@ internal partial class Module1
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
     internal unsafe static void InitializeLanguageSupport(LanguageSupport* t)
     {
-        bool flag = false;
+        bool countIncremented = false;
         RuntimeHelpers.PrepareConstrainedRegions();
         try
         {
@@ -668,14 +668,14 @@ internal partial class Module1
             finally
             {
                 Interlocked.Increment(ref Module1.ez);
-                flag = true;
+                countIncremented = true;
             }
             Module1.ir(t);
         }
         catch (Exception ex)
         {
             // Cleanup runs only if the count was actually incremented, keeping the count balanced.
-            if (flag)
+            if (countIncremented)
                 Module1.CleanupAfterFailure(t, ex);
             // The message reported is whichever stage last set it, so each initialization step
             // should set its own message before doing work.
@@ -688,9 +688,9 @@ internal partial class Module1
     {
         // The first pointer-sized field of the object holds a GCHandle.
         IntPtr target = *(IntPtr*)t;
-        GCHandle fromIntPtr = (GCHandle)target;
+        GCHandle handle = (GCHandle)target;
 
-        return (string)fromIntPtr.Target;
+        return (string)handle.Target;
     }
     
     [DebuggerStepThrough]
@@ -698,8 +698,8 @@ internal partial class Module1
     internal unsafe static bc* SetErrorMessage(bc* t, string message)
     {
         IntPtr target = *(IntPtr*)t;
-        GCHandle fromIntPtr = (GCHandle)target;
-        fromIntPtr.Target = (object)message;
+        GCHandle handle = (GCHandle)target;
+        handle.Target = (object)message;
         return t;
     }
     
@@ -708,8 +708,8 @@ internal partial class Module1
     internal unsafe static void FreeErrorMessage(bc* t)
     {
         IntPtr target = *(IntPtr*)t;
-        GCHandle fromIntPtr = (GCHandle)target;
-        fromIntPtr.Free();
+        GCHandle handle = (GCHandle)target;
+        handle.Free();
         *(IntPtr*)t = IntPtr.Zero;
     }
     
@@ -719,8 +719,8 @@ internal partial class Module1
     {
         // A normal handle to null is allocated up front so SetErrorMessage can later replace its
         // target without allocating.
-        IntPtr intPtr = (IntPtr)GCHandle.Alloc((object)null);
-        *(IntPtr*)t = intPtr;
+        IntPtr handle = (IntPtr)GCHandle.Alloc((object)null);
+        *(IntPtr*)t = handle;
         return t;
     }
     
@@ -799,15 +799,15 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool TryEnterLock()
     {
-        bool flag = false;
+        bool entered = false;
         // Entering or leaving is skipped when no lock exists, and the return value tells the
         // caller whether it happened.
         if (Module1.IsLockCreated())
         {
             Module1.EnterLock();
-            flag = true;
+            entered = true;
         }
-        return flag;
+        return entered;
     }
 
     [SecurityCritical]
@@ -815,13 +815,13 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool TryExitLock()
     {
-        bool flag = false;
+        bool exited = false;
         if (Module1.IsLockCreated())
         {
             Module1.ExitLock();
-            flag = true;
+            exited = true;
         }
-        return flag;
+        return exited;
     }
     
     [SecurityCritical]
@@ -936,18 +936,18 @@ internal partial class Module1
     [DebuggerStepThrough]
     internal unsafe static int _initatexit_m()
     {
-        int num = 0;
+        int result = 0;
         if (Module1.AcquireLockReference())
         {
             // Both exit lists start with room for 32 pointer-sized entries, matching the initial
             // size of 32 set below.
-            IntPtr intPtr = Marshal.AllocHGlobal(32 * IntPtr.Size);
-            Module1.fp = (delegate*<void>*)Module1.EncodePointer((void*)intPtr);
+            IntPtr list = Marshal.AllocHGlobal(32 * IntPtr.Size);
+            Module1.fp = (delegate*<void>*)Module1.EncodePointer((void*)list);
             Module1.ft = Module1.fp;
             Module1.fq = 32U;
-            num = 1;
+            result = 1;
         }
-        return num;
+        return result;
     }
 
     [SecurityCritical]
@@ -956,8 +956,8 @@ internal partial class Module1
     {
         if (Module1.AcquireLockReference())
         {
-            IntPtr intPtr = Marshal.AllocHGlobal(32 * IntPtr.Size);
-            Module1.__onexitbegin_app_domain = (delegate*<void>*)Module1.EncodePointer((void*)intPtr);
+            IntPtr list = Marshal.AllocHGlobal(32 * IntPtr.Size);
+            Module1.__onexitbegin_app_domain = (delegate*<void>*)Module1.EncodePointer((void*)list);
             // An empty list has begin equal to end; both hold the same encoded pointer.
             Module1.__onexitend_app_domain = Module1.__onexitbegin_app_domain;
             Module1.__exit_list_size_app_domain = 32U;
