@@ -31,14 +31,14 @@ namespace AMOSNLP
 		private int m_peval_data;
 
 		/// <summary>
-		/// Only the shown code writes these counters, and only through their backing fields.
+		/// Only Iterate writes these counters, from the solver, and only through their backing fields.
 		/// </summary>
 		public virtual int Iterations => m_iterations;
 
 		public virtual int Task => m_task;
 
 		/// <summary>
-		/// The objective is write-only here, and nothing shown reads it back.
+		/// The objective is write-only here: the host sets it, and only Iterate reads it back.
 		/// </summary>
 		public virtual double Objective
 		{
