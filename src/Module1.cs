@@ -699,7 +699,7 @@ internal partial class Module1
     {
         IntPtr target = *(IntPtr*)t;
         GCHandle handle = (GCHandle)target;
-        handle.Target = (object)message;
+        handle.Target = message;
         return t;
     }
     
@@ -719,7 +719,7 @@ internal partial class Module1
     {
         // A normal handle to null is allocated up front so SetErrorMessage can later replace its
         // target without allocating.
-        IntPtr handle = (IntPtr)GCHandle.Alloc((object)null);
+        IntPtr handle = (IntPtr)GCHandle.Alloc(null);
         *(IntPtr*)t = handle;
         return t;
     }
